@@ -1,0 +1,9 @@
+namespace NGDLParsingCodec
+{
+  public class DLParsingParameter
+  {
+    #region Class variables
+    public DLParsingParameterValue CurrentValue = new DLParsingParameterValue();
+    #endregion
+  }//End DLParsingParameter
+}//End Namespace
