@@ -21,7 +21,7 @@ namespace NGDLParsingCodec
     public static void Init(string codecFile)
     {
       // Loading happens once. init is set only after the whole file has been read, so a failed
-      // load leaves init false.
+      // load leaves init false and no versions, and a later call can load again.
       if (init == false && File.Exists(codecFile) )
       {
         try
@@ -215,6 +215,7 @@ namespace NGDLParsingCodec
         }
         catch (Exception)
         {
+          DLParsingCodec.DLParsingGlobalDataVersions.Clear();
         }
       }
     }
@@ -417,9 +418,9 @@ namespace NGDLParsingCodec
         {
           paraCat.Rules[0].OutputFields.Add(pft);
         }
-        // The buffer has had "0x" removed and been upper-cased by now. That is why the demo buffer
-        // is also compared without "0x".
-        if (buffer == paraCat.DefaultBuffer || buffer == paraCat.GlobalData.DefaultDemoBuffer.Replace("0x",""))
+        // The buffer has had "0x" removed and been upper-cased by now. That is why the stored
+        // default and the demo buffer are also compared that way.
+        if (buffer == paraCat.DefaultBuffer.Replace("0x","").ToUpper() || buffer == paraCat.GlobalData.DefaultDemoBuffer.Replace("0x","").ToUpper())
         {
           paraCat.Rules[0].RuleName = "Factory Defaults";
         }
