@@ -165,7 +165,7 @@ namespace NGDLParsingCodec
               DLParsingField defaultDateSeperator = new DLParsingField("", "", "", "", GlobalEnumerations.DLFieldTypes.Date_Format, "0", null, null, gd);
               foreach (XmlNode xn2 in xn.SelectNodes("Fields/Field"))
               {
-                string modifierType = (xn2.Attributes["type"].InnerText).Trim();
+                string modifierType = xn2.Attributes["type"].InnerText.Trim();
 
                 if (modifierType.Trim().Equals("1"))
                 {
@@ -230,8 +230,8 @@ namespace NGDLParsingCodec
       // Assumes the dictionary enumerates in insertion order and that the file lists versions in
       // ascending order. With 1.3, 1.8 and 1.9, a request for "2.0" returns 1.9, and one for "1.5"
       // returns 1.3.
-      Version max = new Version( DLParsingCodec.DLParsingGlobalDataVersions.Last().Key.ToString());
-      Version min = new Version(DLParsingCodec.DLParsingGlobalDataVersions.First().Key.ToString());
+      Version max = new Version( DLParsingCodec.DLParsingGlobalDataVersions.Last().Key);
+      Version min = new Version(DLParsingCodec.DLParsingGlobalDataVersions.First().Key);
       // Throws for text that is not a dotted version number.
       Version V = new Version( Version );
       int m = V.CompareTo( max );
@@ -274,7 +274,7 @@ namespace NGDLParsingCodec
 
         #endregion
 
-        if (paraCat.EnableDisableParameter.CurrentValue.Value == '1'.ToString())
+        if (paraCat.EnableDisableParameter.CurrentValue.Value == "1")
         {
           paraCat.IsEnabled = true;
         }
@@ -299,7 +299,7 @@ namespace NGDLParsingCodec
           return false;
         }
         //remove last blank space
-        if (string.IsNullOrEmpty(dChar[(dChar.Count - 1)]))
+        if (string.IsNullOrEmpty(dChar[dChar.Count - 1]))
         {
           // A trailing space in the buffer leaves an empty last token, which is removed here.
           dChar.RemoveAt(dChar.Count - 1);
@@ -456,18 +456,18 @@ namespace NGDLParsingCodec
 
               // A date modifier is written to buf2 only when its format or its seperator differs
               // from the first entry.
-              if ((String.Compare(paraCat.GlobalData.DateFormats[0].Value, pft.Modifier.Value)) != 0 ||
-                (String.Compare(paraCat.GlobalData.DateSeperators[0].Value, pft.Seperator.Value)) != 0)
+              if (String.Compare(paraCat.GlobalData.DateFormats[0].Value, pft.Modifier.Value) != 0 ||
+                String.Compare(paraCat.GlobalData.DateSeperators[0].Value, pft.Seperator.Value) != 0)
               {
                 buf2 += pft.Modifier.Value + pft.Seperator.Value;
               }
             }
-            if ((pft.ModifierType == "2" && pft.Modifier != null))
+            if (pft.ModifierType == "2" && pft.Modifier != null)
             {
-              buf += (pft.Modifier.Value);
-              if ((String.Compare(paraCat.GlobalData.GenderOptions[0].Value, pft.Modifier.Value)) != 0)
+              buf += pft.Modifier.Value;
+              if (String.Compare(paraCat.GlobalData.GenderOptions[0].Value, pft.Modifier.Value) != 0)
               {
-                buf2 += (pft.Modifier.Value);
+                buf2 += pft.Modifier.Value;
               }
             }
             buf += pft.Value;
